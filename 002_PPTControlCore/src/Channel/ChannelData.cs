@@ -1,0 +1,9 @@
+namespace PPTControl.Core.Channel
+{
+    /// <summary>
+    /// Carries no members.
+    /// </summary>
+    public class ChannelData
+    {
+    }
+}
