@@ -1,5 +1,6 @@
 using PPTControl.Core;
-using PPTControl.Core.Function;
+using PPTControl.Core.Action;
+using PPTControl.Core.Channel;
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
@@ -12,6 +13,33 @@ namespace PPTControl.NodeConsole
     {
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         public static extern IntPtr GetWindowThreadProcessId(IntPtr hwnd, out int ID);//通过窗口句柄获取pid
+
+        static void Main(string[] args)
+        {
+            if (args.Length == 0)
+            {
+                throw new Exception("请输入参数值path，指出该control要操作的PPT路径");
+            }
+            using (IRpc rpc = new RpcService(new PowerPointApplication(), args[0]))
+            {
+                rpc.Listen();
+                Console.WriteLine("info: Start success");
+                string line;
+                while ((line = Console.ReadLine()) != "exit")
+                {
+                    try
+                    {
+                        rpc.Excute(line);
+                    }
+                    catch (Exception ex)
+                    {
+                        ErrorResult result = new ErrorResult();
+                        result.Write(ex.Message);
+                        result.Response();
+                    }
+                }
+            }
+        }
 
         public static void WaitingForPPTKilled(int procID)
         {
