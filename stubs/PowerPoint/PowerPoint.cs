@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
@@ -33,10 +34,19 @@ namespace Microsoft.Office.Interop.PowerPoint
     public class Application
     {
         readonly Presentations presentations;
+        readonly string requests;
 
+        /// <summary>
+        /// Starts PowerPoint's process (POWERPNT, beside this assembly); a window's handle is the id
+        /// of its process. The files that `POWERPNT /S` is asked to open come through a request file.
+        /// </summary>
         public Application()
         {
             presentations = new Presentations(this);
+            string exe = Path.Combine(Path.GetDirectoryName(typeof(Application).Assembly.Location), "POWERPNT");
+            HWND = Process.Start(new ProcessStartInfo(exe) { UseShellExecute = false }).Id;
+            requests = Path.Combine(Path.GetTempPath(), "POWERPNT." + HWND + ".requests");
+            Environment.SetEnvironmentVariable("POWERPNT_REQUESTS", requests);
         }
 
         public int HWND { get; private set; }
@@ -46,7 +56,35 @@ namespace Microsoft.Office.Interop.PowerPoint
 
         public Presentations Presentations
         {
-            get { return presentations; }
+            get
+            {
+                TakeRequests();
+                return presentations;
+            }
+        }
+
+        /// <summary>
+        /// Opens the files handed over by `POWERPNT /S` and starts their shows, as PowerPoint's /S
+        /// does; a file that can't be read is skipped.
+        /// </summary>
+        void TakeRequests()
+        {
+            if (!File.Exists(requests))
+            {
+                return;
+            }
+            string[] files = File.ReadAllLines(requests);
+            File.Delete(requests);
+            foreach (string file in files)
+            {
+                try
+                {
+                    presentations.Open(file).SlideShowSettings.Run();
+                }
+                catch (Exception)
+                {
+                }
+            }
         }
 
         public Presentation ActivePresentation

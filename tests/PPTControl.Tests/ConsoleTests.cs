@@ -1,43 +1,47 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
-using System.Threading;
+using System.Linq;
 using Microsoft.Office.Interop.PowerPoint;
-using PPTControl.Core.Channel;
 using Xunit;
 
 namespace PPTControl.Tests
 {
     public class ConsoleTests
     {
-        /// <summary>
-        /// Sends one command as Main does and returns the lines written up to its answer.
-        /// </summary>
-        static List<string> Send(IRpc rpc, string command)
-        {
-            var output = new StringWriter();
-            Console.SetOut(output);
-            rpc.Excute(command);
-            var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 5000)
-            {
-                string text = output.ToString();
-                if (text.Contains("reply:") || text.Contains("error:"))
-                {
-                    break;
-                }
-                Thread.Sleep(20);
-            }
-            return new List<string>(output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
-        }
-
         [Fact]
         public void PlayTestAnswersSuccess()
         {
-            var rpc = new RpcService(new Application(), "deck.pptx");
-            rpc.Listen();
-            Assert.Equal(new[] { "reply:success" }, Send(rpc, "Play.test"));
+            using (var session = new Session("deck.pptx"))
+            {
+                Assert.Equal(new[] { "reply:success" }, session.Send("Play.test"));
+            }
+        }
+
+        [Fact]
+        public void LoadOpensTheDeckThroughPowerPointAndStartsItsShow()
+        {
+            string deck = Session.Deck(0, 0);
+            using (var session = new Session(deck))
+            {
+                Assert.Equal(new[] { "reply:success" }, session.Send("PPT.load"));
+                Presentation pres = session.Load();
+                Assert.Equal(deck, pres.FullName);
+                Assert.NotNull(pres.SlideShowWindow);
+            }
+        }
+
+        [Fact]
+        public void ExitClosesTheDeckAndEndsPowerPoint()
+        {
+            var session = new Session(Session.Deck(0, 0));
+            session.Load();
+            session.Drain();
+            session.Dispose();
+            Assert.Equal(new[] { "event:quit,0,0", "event:close1,0,0", "event:close,0,0" },
+                session.Until(line => line.StartsWith("event:close,")).ToArray());
+            Assert.Equal(0, session.App.Presentations.Count);
+            Process powerPoint = Process.GetProcessById(session.App.HWND);
+            Assert.True(powerPoint.HasExited);
         }
     }
 }

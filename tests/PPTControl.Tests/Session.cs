@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Packaging;
+using System.Linq;
+using System.Threading;
+using Microsoft.Office.Interop.PowerPoint;
+using PPTControl.Core.Action;
+using PPTControl.Core.Channel;
+
+namespace PPTControl.Tests
+{
+    /// <summary>
+    /// Joins a stand-in Application and an RpcService as the consoles' Main does, sends commands as
+    /// Main does and reads the lines written on standard output.
+    /// </summary>
+    sealed class Session : IDisposable
+    {
+        readonly StringWriter output = new StringWriter();
+        public readonly Application App = new Application();
+        public readonly RpcService Rpc;
+
+        public Session(string deck)
+        {
+            Console.SetOut(output);
+            Rpc = new RpcService(App, deck);
+            Rpc.Listen();
+            Drain();
+        }
+
+        /// <summary>
+        /// Reads and drops the lines that are in ConsoleWriter's queue, earlier tests' among them.
+        /// </summary>
+        public void Drain()
+        {
+            ConsoleWriter.Write("drained");
+            Until(line => line == "drained");
+        }
+
+        /// <summary>
+        /// Makes a .pptx whose slides have the given numbers of click effects.
+        /// </summary>
+        public static string Deck(params int[] clicks)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pptx");
+            using (Package package = Package.Open(path, FileMode.Create))
+            {
+                for (int i = 0; i < clicks.Length; i++)
+                {
+                    PackagePart part = package.CreatePart(new Uri("/ppt/slides/slide" + (i + 1) + ".xml", UriKind.Relative), "application/xml");
+                    using (var writer = new StreamWriter(part.GetStream()))
+                    {
+                        writer.Write("<p:sld xmlns:p=\"http://schemas.openxmlformats.org/presentationml/2006/main\"><p:timing>"
+                            + string.Concat(Enumerable.Repeat("<p:cTn nodeType=\"clickEffect\"/>", clicks[i]).ToArray()) + "</p:timing></p:sld>");
+                    }
+                }
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// Sends a command as Main does and returns the lines written up to its answer.
+        /// </summary>
+        public List<string> Send(string command)
+        {
+            try
+            {
+                Rpc.Excute(command);
+            }
+            catch (Exception ex)
+            {
+                ErrorResult result = new ErrorResult();
+                result.Write(ex.Message);
+                result.Response();
+            }
+            return Until(line => line.StartsWith("reply:") || line.StartsWith("error:"));
+        }
+
+        /// <summary>
+        /// Waits, five seconds at most, for a line that ends the wait, and returns the lines written
+        /// since the last call.
+        /// </summary>
+        public List<string> Until(Func<string, bool> last)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!Lines().Any(last) && watch.ElapsedMilliseconds < 5000)
+            {
+                Thread.Sleep(20);
+            }
+            List<string> lines = Lines();
+            output.GetStringBuilder().Length = 0;
+            return lines;
+        }
+
+        List<string> Lines()
+        {
+            lock (output)
+            {
+                return output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Sends PPT.load and waits for the deck that POWERPNT hands over.
+        /// </summary>
+        public Presentation Load()
+        {
+            Send("PPT.load");
+            var watch = Stopwatch.StartNew();
+            while (App.Presentations.Count == 0 && watch.ElapsedMilliseconds < 5000)
+            {
+                Thread.Sleep(20);
+            }
+            return App.Presentations.Cast<Presentation>().FirstOrDefault();
+        }
+
+        public void Dispose()
+        {
+            Rpc.Dispose();
+        }
+    }
+}
