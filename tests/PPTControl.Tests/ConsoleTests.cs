@@ -35,13 +35,13 @@ namespace PPTControl.Tests
         {
             var session = new Session(Session.Deck(0, 0));
             session.Load();
-            session.Drain();
+            Session.Drain();
             session.Dispose();
             Assert.Equal(new[] { "event:quit,0,0", "event:close1,0,0", "event:close,0,0" },
-                session.Until(line => line.StartsWith("event:close,")).ToArray());
+                Session.Until(line => line.StartsWith("event:close,")).ToArray());
             Assert.Equal(0, session.App.Presentations.Count);
-            Process powerPoint = Process.GetProcessById(session.App.HWND);
-            Assert.True(powerPoint.HasExited);
+            // Kill ends POWERPNT a moment after it returns.
+            Assert.True(Process.GetProcessById(session.App.HWND).WaitForExit(2000));
         }
     }
 }

@@ -17,13 +17,12 @@ namespace PPTControl.Tests
     /// </summary>
     sealed class Session : IDisposable
     {
-        readonly StringWriter output = new StringWriter();
+        static readonly StringWriter output = new StringWriter();
         public readonly Application App = new Application();
         public readonly RpcService Rpc;
 
         public Session(string deck)
         {
-            Console.SetOut(output);
             Rpc = new RpcService(App, deck);
             Rpc.Listen();
             Drain();
@@ -32,8 +31,9 @@ namespace PPTControl.Tests
         /// <summary>
         /// Reads and drops the lines that are in ConsoleWriter's queue, earlier tests' among them.
         /// </summary>
-        public void Drain()
+        public static void Drain()
         {
+            Console.SetOut(output);
             ConsoleWriter.Write("drained");
             Until(line => line == "drained");
         }
@@ -81,7 +81,7 @@ namespace PPTControl.Tests
         /// Waits, five seconds at most, for a line that ends the wait, and returns the lines written
         /// since the last call.
         /// </summary>
-        public List<string> Until(Func<string, bool> last)
+        public static List<string> Until(Func<string, bool> last)
         {
             var watch = Stopwatch.StartNew();
             while (!Lines().Any(last) && watch.ElapsedMilliseconds < 5000)
@@ -93,7 +93,7 @@ namespace PPTControl.Tests
             return lines;
         }
 
-        List<string> Lines()
+        static List<string> Lines()
         {
             lock (output)
             {

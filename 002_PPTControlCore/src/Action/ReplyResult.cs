@@ -5,13 +5,13 @@ using Newtonsoft.Json;
 namespace PPTControl.Core.Action
 {
     /// <summary>
-    /// Serializes the payload to JSON after the prefix; the prefix here is "replay:", not "reply:".
+    /// Serializes the payload to JSON after the "reply:" prefix.
     /// </summary>
     public class ReplyResult<T> : ActionResult<T>
     {
         public ReplyResult()
         {
-            script.Append("replay:");
+            script.Append("reply:");
         }
 
         public override void Write(T obj)

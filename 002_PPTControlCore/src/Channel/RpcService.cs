@@ -81,7 +81,7 @@ namespace PPTControl.Core.Channel
                 ent.Write(String.Format(",{0},{1}", curSlideIdx, curActionIdx));
                 // After a "quit" or "end" event the indexes are reset to -1, so the next show
                 // starts with no current position.
-                if (ent.ToString().StartsWith("quit") || ent.ToString().StartsWith("end"))
+                if (ent.ToString().StartsWith("event:quit") || ent.ToString().StartsWith("event:end"))
                 {
                     curSlideIdx = -1;
                     curActionIdx = -1;
@@ -273,7 +273,7 @@ namespace PPTControl.Core.Channel
 
 
             EventResult result = new EventResult();
-            result.Write("build");
+            result.Write("next_slide");
             this.showSlideIdx(result);
             result.Response();
         }
@@ -300,7 +300,7 @@ namespace PPTControl.Core.Channel
             }
 
             EventResult result = new EventResult();
-            result.Write("next_slide");
+            result.Write("build");
             this.showSlideIdx(result);
             result.Response();
         }
@@ -313,9 +313,7 @@ namespace PPTControl.Core.Channel
             }
 
             EventResult result = new EventResult();
-            // The event name sent here is "on_next" even though the handler is for the previous
-            // slide; the controller receives this name as written.
-            result.Write("on_next");
+            result.Write("on_previous");
             this.showSlideIdx(result);
             result.Response();
         }
@@ -328,9 +326,7 @@ namespace PPTControl.Core.Channel
             }
 
             EventResult result = new EventResult();
-            // The event name sent here is "on_previous" even though the handler is for the next
-            // slide.
-            result.Write("on_previous");
+            result.Write("on_next");
             this.showSlideIdx(result);
             result.Response();
         }
