@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Microsoft.Office.Interop.PowerPoint;
 using Xunit;
@@ -8,6 +9,37 @@ namespace PPTControl.Tests
 {
     public class ConsoleTests
     {
+        [Theory]
+        [InlineData("PPTControl.NodeConsole35.exe")]
+        [InlineData("PPTControl.NodeConsole.exe")]
+        public void TheConsoleStartsWithADeckPathAndStopsWithoutOne(string console)
+        {
+            string exe = Path.Combine(Path.GetDirectoryName(typeof(ConsoleTests).Assembly.Location), console);
+            var info = new ProcessStartInfo("mono", "\"" + exe + "\" deck.pptx")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            using (Process started = Process.Start(info))
+            {
+                started.StandardInput.Write("Play.test\nexit\n");
+                string[] lines = started.StandardOutput.ReadToEnd().Split('\n');
+                Assert.True(started.WaitForExit(10000));
+                Assert.Equal(0, started.ExitCode);
+                Assert.Contains("info: Start success", lines[0]);
+                Assert.Equal("reply:success", lines[1]);
+            }
+            info.Arguments = "\"" + exe + "\"";
+            using (Process stopped = Process.Start(info))
+            {
+                Assert.DoesNotContain("Start success", stopped.StandardOutput.ReadToEnd());
+                Assert.True(stopped.WaitForExit(10000));
+                Assert.NotEqual(0, stopped.ExitCode);
+            }
+        }
+
         [Fact]
         public void PlayTestAnswersSuccess()
         {

@@ -17,5 +17,15 @@ namespace PPTControl.Tests
             result.Response();
             Assert.Equal(new[] { "reply:[1,2]" }, Session.Until(line => line.StartsWith("reply:")));
         }
+
+        [Fact]
+        public void ErrorResultDropsColonsAndLineBreaks()
+        {
+            Session.Drain();
+            var result = new ErrorResult();
+            result.Write("a:b\r\nc\uff1ad");
+            result.Response();
+            Assert.Equal(new[] { "error:ab cd" }, Session.Until(line => line.StartsWith("error:")));
+        }
     }
 }
