@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using Microsoft.Office.Interop.PowerPoint;
 using PPTControl.Core.Action;
@@ -17,7 +18,7 @@ namespace PPTControl.Tests
     /// </summary>
     sealed class Session : IDisposable
     {
-        static readonly StringWriter output = new StringWriter();
+        static readonly LineWriter output = new LineWriter();
         public readonly Application App = new Application();
         public readonly RpcService Rpc;
 
@@ -83,21 +84,16 @@ namespace PPTControl.Tests
         /// </summary>
         public static List<string> Until(Func<string, bool> last)
         {
-            var watch = Stopwatch.StartNew();
-            while (!Lines().Any(last) && watch.ElapsedMilliseconds < 5000)
-            {
-                Thread.Sleep(20);
-            }
-            List<string> lines = Lines();
-            output.GetStringBuilder().Length = 0;
-            return lines;
+            WaitFor(() => output.Lines().Any(last));
+            return output.Take();
         }
 
-        static List<string> Lines()
+        static void WaitFor(Func<bool> done)
         {
-            lock (output)
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < 5000)
             {
-                return output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                Thread.Sleep(20);
             }
         }
 
@@ -107,17 +103,55 @@ namespace PPTControl.Tests
         public Presentation Load()
         {
             Send("PPT.load");
-            var watch = Stopwatch.StartNew();
-            while (App.Presentations.Count == 0 && watch.ElapsedMilliseconds < 5000)
-            {
-                Thread.Sleep(20);
-            }
+            WaitFor(() => App.Presentations.Count > 0);
             return App.Presentations.Cast<Presentation>().FirstOrDefault();
         }
 
         public void Dispose()
         {
             Rpc.Dispose();
+        }
+
+        /// <summary>
+        /// Keeps each line written whole, so that a line is never read half written.
+        /// </summary>
+        sealed class LineWriter : TextWriter
+        {
+            readonly List<string> lines = new List<string>();
+
+            public override Encoding Encoding
+            {
+                get { return Encoding.UTF8; }
+            }
+
+            public override void WriteLine(string value)
+            {
+                lock (lines)
+                {
+                    lines.Add(value);
+                }
+            }
+
+            public List<string> Lines()
+            {
+                lock (lines)
+                {
+                    return new List<string>(lines);
+                }
+            }
+
+            /// <summary>
+            /// Returns the lines written since the last call.
+            /// </summary>
+            public List<string> Take()
+            {
+                lock (lines)
+                {
+                    List<string> taken = new List<string>(lines);
+                    lines.Clear();
+                    return taken;
+                }
+            }
         }
     }
 }
