@@ -25,7 +25,7 @@ namespace PPTControl.NodeConsole
                 rpc.Listen();
                 Console.WriteLine("info: Start success");
                 string line;
-                while ((line = Console.ReadLine()) != "exit")
+                while ((line = Console.ReadLine()) != null && line != "exit")
                 {
                     try
                     {

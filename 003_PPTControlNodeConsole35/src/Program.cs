@@ -71,8 +71,8 @@ namespace PPTControl.NodeConsole35
                 while (true)
                 {
                     recieve = System.Console.ReadLine();
-                    // Only the exact text "exit" ends the loop.
-                    if (recieve == "exit")
+                    // The exact text "exit", or the end of standard input, ends the loop.
+                    if (recieve == null || recieve == "exit")
                     {
                         break;
                     }

@@ -31,6 +31,17 @@ namespace PPTControl.Tests
                 Assert.Contains("info: Start success", lines[0]);
                 Assert.Equal("reply:success", lines[1]);
             }
+            using (Process closed = Process.Start(info))
+            {
+                // Standard input that ends without "exit" ends the console too.
+                closed.StandardInput.Close();
+                bool ended = closed.WaitForExit(10000);
+                if (!ended)
+                {
+                    closed.Kill();
+                }
+                Assert.True(ended);
+            }
             info.Arguments = "\"" + exe + "\"";
             using (Process stopped = Process.Start(info))
             {
