@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using PPTControl.Core.Action;
 using Xunit;
 
 namespace PPTControl.Tests
@@ -94,6 +97,16 @@ namespace PPTControl.Tests
                 Session.Drain();
                 Assert.Equal(new[] { "error:the ppt isn`t in the show window" }, session.Send("Play.next"));
                 Assert.Equal(new[] { "error:ppt had been loaded" }, session.Send("PPT.load"));
+            }
+            using (var session = new Session(deck))
+            {
+                // With PowerPoint's process gone the deck can't be handed over: the failure is
+                // printed, then answered.
+                Process.GetProcessById(session.App.HWND).Kill();
+                List<string> lines = session.Send("PPT.load");
+                ConsoleWriter.Write("drained");
+                lines.AddRange(Session.Until(line => line == "drained"));
+                Assert.StartsWith("error:", lines[lines.Count - 2]);
             }
         }
     }

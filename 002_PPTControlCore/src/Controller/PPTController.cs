@@ -42,7 +42,7 @@ namespace PPTControl.Core.Controller
                     }
                 }
                 // Opens the deck by starting the owning program's executable with "/S" and the
-                // path; failures here print to the console only, and success is still returned.
+                // path; a failure here is printed and answered as an error.
                 IntPtr hwnd = new IntPtr(Context.App.HWND);
                 int ID = 0;
                 IntPtr ret = GetWindowThreadProcessId(hwnd, out ID);
@@ -55,6 +55,9 @@ namespace PPTControl.Core.Controller
                 catch (Exception exp)
                 {
                     Console.WriteLine("error:{0}", exp);
+                    ErrorResult err = new ErrorResult();
+                    err.Write(exp.Message);
+                    return err;
                 }
             }
             catch
