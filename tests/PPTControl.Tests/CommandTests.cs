@@ -102,7 +102,9 @@ namespace PPTControl.Tests
             {
                 // With PowerPoint's process gone the deck can't be handed over: the failure is
                 // printed, then answered.
-                Process.GetProcessById(session.App.HWND).Kill();
+                Process powerPoint = Process.GetProcessById(session.App.HWND);
+                powerPoint.Kill();
+                powerPoint.WaitForExit();
                 List<string> lines = session.Send("PPT.load");
                 ConsoleWriter.Write("drained");
                 lines.AddRange(Session.Until(line => line == "drained"));
