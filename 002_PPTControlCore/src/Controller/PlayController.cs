@@ -145,14 +145,15 @@ namespace PPTControl.Core.Controller
                         {
                             throw new IndexOutOfRangeException();
                         }
-                        // With no running show nothing moves, yet the reply is still "success".
+                        // Without a running show this falls through to the "isn`t in the show
+                        // window" error.
                         if (p.SlideShowWindow != null && p.SlideShowWindow.View != null)
                         {
                             p.SlideShowWindow.View.GotoSlide(pageIndex, MsoTriState.msoTrue);
+                            StringResult rest = new StringResult();
+                            rest.Write("success");
+                            return rest;
                         }
-                        StringResult rest = new StringResult();
-                        rest.Write("success");
-                        return rest;
                     }
                 }
                 ErrorResult err = new ErrorResult();
