@@ -16,8 +16,12 @@ namespace PPTControl.Core.Utils
         public static string ShowPowerPointView()
         {
             string viewName = getPowerPointViewName();
-            var handle = FindWindow(null, viewName);
-            SetForegroundWindow(handle);
+            // An empty title would match an unrelated untitled window, so nothing is brought forward.
+            if (viewName != "")
+            {
+                var handle = FindWindow(null, viewName);
+                SetForegroundWindow(handle);
+            }
             return viewName;
         }
 
