@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Diagnostics;
-using PPTControl.Core.Action;
 using Xunit;
 
 namespace PPTControl.Tests
@@ -106,8 +105,7 @@ namespace PPTControl.Tests
                 powerPoint.Kill();
                 powerPoint.WaitForExit();
                 List<string> lines = session.Send("PPT.load");
-                ConsoleWriter.Write("drained");
-                lines.AddRange(Session.Until(line => line == "drained"));
+                lines.AddRange(Session.Drain());
                 Assert.StartsWith("error:", lines[lines.Count - 2]);
             }
         }

@@ -30,13 +30,14 @@ namespace PPTControl.Tests
         }
 
         /// <summary>
-        /// Reads and drops the lines that are in ConsoleWriter's queue, earlier tests' among them.
+        /// Reads the lines that are in ConsoleWriter's queue, earlier tests' among them, and returns
+        /// them up to a closing "drained".
         /// </summary>
-        public static void Drain()
+        public static List<string> Drain()
         {
             Console.SetOut(output);
             ConsoleWriter.Write("drained");
-            Until(line => line == "drained");
+            return Until(line => line == "drained");
         }
 
         /// <summary>
