@@ -25,7 +25,7 @@ namespace PPTControl.Core.Channel
             app.PresentationBeforeClose += (Presentation Pres, ref bool Cancel) => App_PresentationBeforeClose(Pres);
             app.PresentationClose += app_PresentationClose;
             app.PresentationCloseFinal += App_PresentationCloseFinal;
-            app.SlideShowBegin += concurrency_SlideShowBegin;
+            app.SlideShowBegin += App_SlideShowBegin;
             app.SlideShowNextSlide += App_SlideShowNextSlide;
             app.SlideShowNextClick += App_SlideShowNextClick;
             app.SlideShowNextBuild += App_SlideShowNextBuild;

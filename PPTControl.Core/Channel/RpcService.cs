@@ -206,7 +206,7 @@ namespace PPTControl.Core.Channel
             }
         }
 
-        private void concurrency_SlideShowBegin(Microsoft.Office.Interop.PowerPoint.SlideShowWindow Wn)
+        private void App_SlideShowBegin(Microsoft.Office.Interop.PowerPoint.SlideShowWindow Wn)
         {
             if (String.Compare(Wn.Presentation.FullName, presentationPath, true) != 0)
             {
