@@ -45,14 +45,14 @@ namespace PPTControl.Core.Channel
             }
             // A new controller instance is built per call, so controllers keep no state between
             // commands.
-            ControllerBase head = typeItem.ThisType.Assembly.CreateInstance(typeItem.ThisType.FullName) as ControllerBase;
-            if (head == null)
+            ControllerBase controller = typeItem.ThisType.Assembly.CreateInstance(typeItem.ThisType.FullName) as ControllerBase;
+            if (controller == null)
             {
                 throw new ArgumentException(errMsg);
             }
-            head.Context = this.context;
+            controller.Context = this.context;
             // Proc methods are invoked with no arguments; input is read from Context.
-            ActionResult result = info.Invoke(head, null) as ActionResult;
+            ActionResult result = info.Invoke(controller, null) as ActionResult;
             if (result != null)
             {
                 result.Response();
