@@ -32,19 +32,19 @@ namespace PPTControl.Core.Utils
         static string getPowerPointViewName()
         {
             var processArr = System.Diagnostics.Process.GetProcesses();
-            string processName = "";
+            string viewName = "";
             for (int i = 0; i < processArr.Length; i++)
             {
                 if (processArr[i].ProcessName.Equals("POWERPNT"))
                 {
-                    processName = processArr[i].MainWindowTitle;
+                    viewName = processArr[i].MainWindowTitle;
                 }
                 if (processArr[i].MainWindowTitle.StartsWith("PowerPoint") && processArr[i].ProcessName.Equals("POWERPNT"))
                 {
-                    processName = processArr[i].MainWindowTitle;
+                    viewName = processArr[i].MainWindowTitle;
                 } 
             }
-            return processName;
+            return viewName;
         }
     }
 }
