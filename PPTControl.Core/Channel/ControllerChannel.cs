@@ -147,19 +147,15 @@ namespace PPTControl.Core.Channel
         Type getControllerType(String typename)
         {
             IEnumerable<Type> types;
-            Type[] alltypes;
-            Type type;
             foreach (Assembly controllerAssembly in controllerAssemblies)
             {
-                alltypes = controllerAssembly.GetTypes();
                 // The first match in GetTypes order wins if several names differ only in case.
-                types = alltypes.Where(t => isSubClassOf(t, typeof(ControllerBase)) && String.Compare(t.Name, typename, true) == 0);
+                types = controllerAssembly.GetTypes().Where(t => isSubClassOf(t, typeof(ControllerBase)) && String.Compare(t.Name, typename, true) == 0);
                 if (types == null || types.Count() <= 0)
                 {
                     continue;
                 }
-                type = types.First();
-                return type;
+                return types.First();
             }
             return null;
 

@@ -45,7 +45,7 @@ namespace PPTControl.Core.Controller
                 // path; a failure here is printed and answered as an error.
                 IntPtr hwnd = new IntPtr(Context.App.HWND);
                 int ID = 0;
-                IntPtr ret = GetWindowThreadProcessId(hwnd, out ID);
+                GetWindowThreadProcessId(hwnd, out ID);
                 try
                 {
                     Process process = Process.GetProcessById(ID);
