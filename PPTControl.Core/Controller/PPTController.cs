@@ -69,7 +69,7 @@ namespace PPTControl.Core.Controller
                     new Application();
                     Context.App.Visible = MsoTriState.msoCTrue;
                     Context.App.Activate();
-                    Context.App.Presentations.Open(path, 0, 0, MsoTriState.msoTrue);
+                    Context.App.Presentations.Open(path, MsoTriState.msoFalse, MsoTriState.msoFalse, MsoTriState.msoTrue);
                 }
                 catch (Exception exp)
                 {
